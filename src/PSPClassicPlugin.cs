@@ -932,9 +932,9 @@ namespace Cyrofen.GoldenGate.PSPClassic
                 }
                 else
                 {
-                    // For unknown senders the plugin leaves, and invokePlugin stays empty before
-                    // SetTargetPlugin runs.
+                    // For unknown senders the plugin leaves and goes no further.
                     LeavePlugin();
+                    return;
                 }
             }
             SetTargetPlugin(invokePlugin);
