@@ -417,8 +417,7 @@ namespace Cyrofen.GoldenGate.PSPClassic
         /// <returns>The new path</returns>
         private string RenameFile(string oldPath, string newExtension)
         {
-            // Only the first candidate is checked for existence; the renamed result is returned
-            // without checking it again.
+            // A renamed result that exists too is renamed again until a free name is found.
             string directory = Path.GetDirectoryName(oldPath);
             string oldFileName = Path.GetFileNameWithoutExtension(oldPath);
             string fileName = oldFileName;
@@ -494,6 +493,10 @@ namespace Cyrofen.GoldenGate.PSPClassic
             if (newPath.Length > 260)
             {
                 newPath = oldPath;
+            }
+            else if (File.Exists(newPath))
+            {
+                newPath = RenameFile(newPath);
             }
 
             return newPath;
@@ -589,10 +592,8 @@ namespace Cyrofen.GoldenGate.PSPClassic
 
                     while (File.Exists(newFilePath))
                     {
-                        // RenameFile gets a bare name without extension and folder here, so the
-                        // loop repeats until the name is free.
-                        newFileName = RenameFile(newFileName);
-                        newFilePath = eventPath + @"\" + newFileName + extension;
+                        // RenameFile gets the whole path and returns a free one in the same folder.
+                        newFilePath = RenameFile(newFilePath);
                     }
 
                     try
