@@ -44,7 +44,7 @@ namespace Cyrofen.GoldenGate.PSPClassic
 
         #region Private fields
         private IAppBehavior _appBehavior;
-        private bool IsLeaving = false;
+        private bool _isLeaving = false;
         private List<System.Guid> pluginsList;
         #endregion
 
@@ -78,7 +78,7 @@ namespace Cyrofen.GoldenGate.PSPClassic
         protected override bool InitializeCore()
         {
             // Reset per run so a resumed command from an earlier session is not ignored.
-            IsLeaving = false;
+            _isLeaving = false;
             if (pluginsList == null)
             {
                 pluginsList = new List<Guid>();
@@ -130,7 +130,7 @@ namespace Cyrofen.GoldenGate.PSPClassic
             pluginsList.Clear();
             // Set before Abort so a PluginResumed command arriving afterwards returns early
             // instead of navigating again.
-            IsLeaving = true;
+            _isLeaving = true;
             this.Abort();
         }
         #endregion
@@ -203,7 +203,7 @@ namespace Cyrofen.GoldenGate.PSPClassic
         /// Save the source file into a new format and add to library
         /// </summary>
         /// <param name="mi">media item</param>
-        /// <param name="format">custom guid</param>
+        /// <param name="format">the format of the new file</param>
         /// <returns>return the instance of IMediaItem</returns>
         private IMediaItem ConvertImageFormatToNewItem(IMediaItem mi, UFIOIMG_FILE_FORMAT format)
         {
@@ -236,19 +236,19 @@ namespace Cyrofen.GoldenGate.PSPClassic
                     UFIOIMG_ERR_CODE errCode = ufio.ErrInfo.GetLastErrCode();
                     throw new IOException("Fail to save with the error code, " + errCode + ".");
                 }
-                IMediaEvent event_ = mi.OwnerEvent;
+                IMediaEvent ownerEvent = mi.OwnerEvent;
                 // Events not in Library mode are switched to ManualUpdate while the file is added
                 // and then restored, so the add is not picked up twice by automatic updates.
-                if (event_.EventMode == EventMode.Library)
+                if (ownerEvent.EventMode == EventMode.Library)
                 {
-                    resultItem = event_.AddMediaItem(newUri);
+                    resultItem = ownerEvent.AddMediaItem(newUri);
                 }
                 else
                 {
-                    EventMode originalMode = event_.EventMode;
-                    event_.EventMode = EventMode.ManualUpdate;
-                    resultItem = event_.AddMediaItem(newUri);
-                    event_.EventMode = originalMode;
+                    EventMode originalMode = ownerEvent.EventMode;
+                    ownerEvent.EventMode = EventMode.ManualUpdate;
+                    resultItem = ownerEvent.AddMediaItem(newUri);
+                    ownerEvent.EventMode = originalMode;
                 }
                 TraceEx.WriteLine("Success to convert the file: " + newUri, "PSPClassic");
 
@@ -472,12 +472,12 @@ namespace Cyrofen.GoldenGate.PSPClassic
                             if (newNumber < 10)
                             {
                                 //fileName=Test-01 or Test-02 or ...
-                                fileName = fileName + System.Convert.ToString("-0" + newNumber);
+                                fileName = fileName + "-0" + newNumber;
                             }
                             else
                             {
                                 //fileName=Test-10 or ... or Test-99
-                                fileName = fileName + System.Convert.ToString("-" + newNumber);
+                                fileName = fileName + "-" + newNumber;
                             }
                         }
                         else
@@ -950,7 +950,7 @@ namespace Cyrofen.GoldenGate.PSPClassic
         {
             if (args.Command == PluginCommandEventArgs.PluginResumed)
             {
-                if (IsLeaving)
+                if (_isLeaving)
                 {
                     return;
                 }
