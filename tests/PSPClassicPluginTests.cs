@@ -9,7 +9,7 @@ using Xunit;
 namespace Cyrofen.GoldenGate.PSPClassic.Tests
 {
     /// <summary>
-    /// The plugin's jobs, driven as the host drives them, through the stand-in host.
+    /// The plugin, driven as the host drives it, through the stand-in host.
     /// </summary>
     public class PSPClassicPluginTests
     {
@@ -17,7 +17,7 @@ namespace Cyrofen.GoldenGate.PSPClassic.Tests
         private bool _aborted;
 
         /// <summary>
-        /// Job 1: the plugin registers under its GUID in the Data category and shows the title of its resources.
+        /// The plugin registers under its GUID in the Data category and shows the title of its resources.
         /// </summary>
         [Fact]
         public void LoadRegistersUnderItsGuidWithTheResourceTitle()
@@ -33,7 +33,7 @@ namespace Cyrofen.GoldenGate.PSPClassic.Tests
         }
 
         /// <summary>
-        /// Job 2: initialising refuses without IAppBehavior and succeeds with both services.
+        /// Initialising refuses without IAppBehavior and succeeds with both services.
         /// </summary>
         [Fact]
         public void InitializeNeedsAppServiceAndAppBehavior()
@@ -49,8 +49,8 @@ namespace Cyrofen.GoldenGate.PSPClassic.Tests
         }
 
         /// <summary>
-        /// Job 7: with an unknown sender and no invoke property the plugin leaves and goes no further;
-        /// job 8: a resume that arrives while it leaves is ignored.
+        /// With an unknown sender and no invoke property the plugin leaves and goes no further;
+        /// a resume that arrives while it leaves is ignored.
         /// </summary>
         [Fact]
         public void UnknownSenderLeavesAndIgnoresTheResume()
