@@ -590,7 +590,7 @@ namespace Cyrofen.GoldenGate.PSPClassic
                     string newFileName = file.Name.Substring(0, file.Name.IndexOf(extension));
                     string newFilePath = eventPath + @"\" + newFileName + extension;
 
-                    while (File.Exists(newFilePath))
+                    if (File.Exists(newFilePath))
                     {
                         // RenameFile gets the whole path and returns a free one in the same folder.
                         newFilePath = RenameFile(newFilePath);
